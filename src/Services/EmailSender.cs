@@ -65,7 +65,7 @@ namespace WipeRegUtility.Services
 
             var creds = new BasicAWSCredentials(accessKey, secretKey);
             SesClient = new AmazonSimpleEmailServiceV2Client(creds, SesRegion);
-            (FromIdentity) = ServiceFromIdentity;
+            FromIdentity = ServiceFromIdentity;
 
             // Set last so that a throw at any earlier step leaves the sender uninitialized and the
             // next send tries again.
