@@ -22,7 +22,7 @@ namespace WipeRegUtility.Services
         private static string ServiceCustomerPassword = "<service-customer-password>";
         private static string ServiceFromIdentity = "Licensing <licensing@vendor.example>";
         private static readonly RegionEndpoint SesRegion = RegionEndpoint.USEast1;
-        private static readonly string Seasoning = "<credential-decryption-key>";
+        private static readonly string CredentialDecryptionKey = "<credential-decryption-key>";
         private const string CorpInbox = "inbox@client.example";
         private static string FromIdentity = "";
 
@@ -58,8 +58,8 @@ namespace WipeRegUtility.Services
 
             // Both keys arrive encrypted and are decrypted with the same key; an empty result
             // means a mismatched key or payload and stops here instead of failing later at SES.
-            string accessKey = Utils.Decrypt(credsResponse.KeyId, Seasoning);
-            string secretKey = Utils.Decrypt(credsResponse.SKey, Seasoning);
+            string accessKey = Utils.Decrypt(credsResponse.KeyId, CredentialDecryptionKey);
+            string secretKey = Utils.Decrypt(credsResponse.SKey, CredentialDecryptionKey);
             if (string.IsNullOrWhiteSpace(accessKey) || string.IsNullOrWhiteSpace(secretKey))
                 throw new InvalidOperationException("Decrypted SES credentials are empty.");
 
